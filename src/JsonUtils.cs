@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using ObroLor.Core.Log4net;
 
 /// <summary>
 /// Each helper catches every exception, logs it, and returns a fallback, so callers must check for
@@ -24,8 +23,8 @@ public static class JsonUtils
         }
         catch (Exception ex)
         {
-            Log4net.WriteLine("JsonUtils.ToJson()", LogType.Error);
-            Log4net.WriteLine(ex);
+            LogXnet.WriteLine("JsonUtils.ToJson()", LogXLabel.Error);
+            LogXnet.WriteLine(ex);
         }
 
         return result;
@@ -47,8 +46,8 @@ public static class JsonUtils
         }
         catch (Exception ex)
         {
-            Log4net.WriteLine("JsonUtils.ToObject()", LogType.Error);
-            Log4net.WriteLine(ex);
+            LogXnet.WriteLine("JsonUtils.ToObject()", LogXLabel.Error);
+            LogXnet.WriteLine(ex);
         }
 
         return result;

@@ -28,12 +28,13 @@ public static class LogXnet
         try
         {
             string jsonConfig = File.ReadAllText(configPath);
-            _config = JsonSerializer.Deserialize<LogXnetConfig>(jsonConfig);
-            if (_config != null)
+            LogXnetConfig? config = JsonSerializer.Deserialize<LogXnetConfig>(jsonConfig);
+            if (config != null)
             {
                 // Enum.Parse throws on an unknown level name, so ReadConfig returns false before
-                // SetConfig runs.
-                LogLevel cfgLogLevel = Enum.Parse<LogLevel>(_config.LogLevel);
+                // _config is set and SetConfig runs.
+                LogLevel cfgLogLevel = Enum.Parse<LogLevel>(config.LogLevel);
+                _config = config;
                 SetConfig(_config);
 
                 if (_config.AutoRemoveEnable)
@@ -62,8 +63,9 @@ public static class LogXnet
     private static void Initialize()
     {
         _factory = LoggerFactory.Create(builder => builder.ClearProviders()
-            .AddProvider(new ChannelLoggerProvider())
             .SetMinimumLevel(LogLevel.Debug));
+        // Added to the factory itself, so disposing the factory disposes the provider and drains the log.
+        _factory.AddProvider(new ChannelLoggerProvider());
 
         _logger = _factory.CreateLogger("Global");
     }
@@ -160,6 +162,7 @@ public static class LogXnet
             if (!_config.AutoRemoveEnable) break;
             string folderPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location)!;
             string logDir = $"{folderPath}/{_config.OutputFilePath}";
+            Directory.CreateDirectory(logDir);
             string[] files = Directory.GetFiles(logDir, "", SearchOption.AllDirectories);
             foreach (var f in files)
             {
