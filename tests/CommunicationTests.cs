@@ -34,7 +34,7 @@ namespace Backend.Tests
         }
 
         /// <summary>
-        /// Answers every request with {"name": "METHOD path"} and keeps the last body and bearer token.
+        /// Answers every request with {"name": "METHOD path"} and queues its Authorization header and body.
         /// </summary>
         static string Serve(HttpListener server, ConcurrentQueue<string> seen)
         {
