@@ -14,6 +14,6 @@ public static class DBUtils
                $"user id={dbConfig.UserID}; " +
                $"password={dbConfig.Password}; " +
                $"database={dbConfig.DBName}; " +
-               $"TrustServerCertificate=True;";
+               $"TrustServerCertificate=False;";
     }
 }

@@ -169,7 +169,8 @@ public static class LogXnet
                 string fileName = Path.GetFileNameWithoutExtension(f);
                 // With AutoRemoveIntervalDay = 30, the file 2024-01-01.log is removed from
                 // 2024-01-31 at 00:00 onward.
-                if (DateTime.Now - (DateTime.Parse(fileName)) >= TimeSpan.FromDays(_config.AutoRemoveIntervalDay))
+                // A file whose name is not a date is kept.
+                if (DateTime.TryParse(fileName, out DateTime fileDate) && DateTime.Now - fileDate >= TimeSpan.FromDays(_config.AutoRemoveIntervalDay))
                 {
                     File.Delete(f);
                     WriteLine($"Remove Log: {fileName}.log", LogXLabel.Warning);

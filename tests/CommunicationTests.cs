@@ -105,6 +105,10 @@ namespace Backend.Tests
                 Assert.Equal(expected, packet);
             }
             Assert.Equal(client.Client.LocalEndPoint, session.Remote);
+
+            // A size smaller than the header closes the connection
+            await stream.WriteAsync(new byte[] { 0, 0 });
+            Assert.Equal(0, await stream.ReadAsync(new byte[1]).AsTask().WaitAsync(TimeSpan.FromSeconds(5)));
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Backend.Tests
         public void ConnectionStringOfADataBase()
         {
             var db = new DataBase { IP = "127.0.0.1", Port = 1433, DBName = "Main", UserID = "sa", Password = "pw" };
-            Assert.Equal("server=127.0.0.1,1433; user id=sa; password=pw; database=Main; TrustServerCertificate=True;", db.ConvertToConnectionString());
+            Assert.Equal("server=127.0.0.1,1433; user id=sa; password=pw; database=Main; TrustServerCertificate=False;", db.ConvertToConnectionString());
         }
 
         [Fact]

@@ -17,6 +17,9 @@ namespace ObroLor.Core.Communication
 
                 // 패킷이 완전체로 도착했는지 확인
                 ushort dataSize = BitConverter.ToUInt16(buffer.Array, buffer.Offset);
+                // The size counts the header, so a smaller one is broken framing: the session closes.
+                if (dataSize < HeaderSize)
+                    throw new InvalidDataException($"Packet size {dataSize} is smaller than the header");
                 if (buffer.Count < dataSize)
                     break;
 

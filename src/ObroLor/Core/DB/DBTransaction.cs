@@ -69,13 +69,16 @@ namespace ObroLor.Core.DB
             }
             catch (Exception ex)
             {
-                // If Rollback itself throws, that exception escapes and the transaction is not
+                // If Rollback itself throws, that exception escapes after the transaction is
                 // disposed.
                 transaction.Rollback();
                 LogXnet.WriteLine("Transaction Rollback", LogXLabel.Exception);
                 LogXnet.WriteLine(ex);
             }
-            transaction.Dispose();
+            finally
+            {
+                transaction.Dispose();
+            }
 
             return rtn;
         }
@@ -121,8 +124,10 @@ namespace ObroLor.Core.DB
                 LogXnet.WriteLine("Transaction Rollback", LogXLabel.Exception);
                 LogXnet.WriteLine(ex);
             }
-
-            await transaction.DisposeAsync();
+            finally
+            {
+                await transaction.DisposeAsync();
+            }
 
             return result;
         }
