@@ -27,8 +27,7 @@ namespace ObroLor.Core.Communication
             using (HttpClient httpClient = new HttpClient(GetClientHandler()))
             {
                 //=== set timeout
-                var timeOutSec = SetTimeout(timeOutSeconds);
-                httpClient.Timeout = TimeSpan.FromSeconds((double)timeOutSec);
+                httpClient.Timeout = TimeSpan.FromSeconds(SetTimeout(timeOutSeconds));
                 httpClient.BaseAddress = new Uri(url ?? "");
 
                 // === add bearer token
@@ -80,8 +79,7 @@ namespace ObroLor.Core.Communication
                 try
                 {
                     //=== set timeout
-                    var timeOutSec = SetTimeout(timeOutSeconds);
-                    httpClient.Timeout = TimeSpan.FromSeconds((double)timeOutSec);
+                    httpClient.Timeout = TimeSpan.FromSeconds(SetTimeout(timeOutSeconds));
                     httpClient.BaseAddress = new Uri(url ?? "");
 
                     // === add bearer token
@@ -119,8 +117,7 @@ namespace ObroLor.Core.Communication
                 try
                 {
                     //=== set timeout
-                    var timeOutSec = SetTimeout(timeOutSeconds);
-                    httpClient.Timeout = TimeSpan.FromSeconds((double)timeOutSec);
+                    httpClient.Timeout = TimeSpan.FromSeconds(SetTimeout(timeOutSeconds));
                     httpClient.BaseAddress = new Uri(url ?? "");
 
                     // === add bearer token
@@ -146,8 +143,7 @@ namespace ObroLor.Core.Communication
         //=== Http request handler 
         protected HttpClientHandler GetClientHandler()
         {
-            var handler = new HttpClientHandler();
-            return handler;
+            return new HttpClientHandler();
         }
 
         /// <summary>
@@ -158,8 +154,7 @@ namespace ObroLor.Core.Communication
         {
             short min = 5;
             short max = 30;
-            timeOutSeconds = Math.Clamp(timeOutSeconds, min, max);
-            return timeOutSeconds;
+            return Math.Clamp(timeOutSeconds, min, max);
         }
     }
 }
