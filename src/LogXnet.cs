@@ -33,7 +33,7 @@ public static class LogXnet
             {
                 // Enum.Parse throws on an unknown level name, so ReadConfig returns false before
                 // _config is set and SetConfig runs.
-                LogLevel cfgLogLevel = Enum.Parse<LogLevel>(config.LogLevel);
+                Enum.Parse<LogLevel>(config.LogLevel);
                 _config = config;
                 SetConfig(_config);
 
