@@ -16,15 +16,15 @@ namespace ObroLor.Core.DB
         public static IEnumerable<TEntity>? GetEntity<TEntity>(this DbContext dbContext) where TEntity : class
         {
             IEnumerable<TEntity>? rtn = null;
-            var context = dbContext.GetType();
+            var contextType = dbContext.GetType();
             try
             {
-                foreach (var fi in context.GetProperties())
+                foreach (var property in contextType.GetProperties())
                 {
-                    string name = fi.PropertyType.FullName ?? "";
+                    string name = property.PropertyType.FullName ?? "";
                     if (name.ToLower().Contains(typeof(TEntity).Name.ToLower()))
                     {
-                        rtn = fi.GetValue(dbContext) as IEnumerable<TEntity>;
+                        rtn = property.GetValue(dbContext) as IEnumerable<TEntity>;
                         break;
                     }
                 }
