@@ -8,7 +8,7 @@ using Newtonsoft.Json;
 public static class JsonUtils
 {
     /// <summary>
-    /// T客체→Json문자열
+    /// T객체→Json문자열
     /// </summary>
     /// <typeparam name="T"></typeparam>
     /// <param name="obj"></param>
@@ -64,7 +64,6 @@ public static class JsonUtils
         // A failed serialization yields an empty string, so the copy comes back null rather than
         // throwing.
         string json = obj.ToJson();
-        T? result = json.ToObject<T>();
-        return result;
+        return json.ToObject<T>();
     }
 }
