@@ -11,7 +11,7 @@ namespace ObroLor.Core.Communication
 
             while (true)
             {
-                //data연결까지 완전한 패킷이 도착했는지 확인
+                // 최소한 헤더는 파싱할 수 있는지 확인
                 if (buffer.Count < HeaderSize)
                     break;
 
